@@ -8,7 +8,7 @@ namespace Mvc3Blog.Models
 		public virtual int Id { get; set; }
 		[Required(ErrorMessage = "Title is required.")]
 		public virtual string Title { get; set; }
-		[Required(ErrorMessage = "Body is requried.")]
+		[Required(ErrorMessage = "Body is required.")]
 		public virtual string Body { get; set; }
 		public virtual string Tags { get; set; }
 		[Required(ErrorMessage = "Created By is required.")]
