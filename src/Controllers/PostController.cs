@@ -11,9 +11,12 @@ namespace Mvc3Blog.Controllers
 	{
 		public ActionResult Index()
 		{
-			var posts = from post in SQLiteUtil.SessionFactory.OpenSession().Query<Post>()
-						select post;
-			return View(posts);
+			using (var session = SQLiteUtil.SessionFactory.OpenSession())
+			{
+				var posts = from post in session.Query<Post>()
+							select post;
+				return View(posts.ToList());
+			}
 		}
 		public ActionResult Create()
 		{
@@ -32,7 +35,7 @@ namespace Mvc3Blog.Controllers
 					CreatedBy = post.CreatedBy,
 					CreatedOn = DateTime.Now
 				};
-				var session = SQLiteUtil.SessionFactory.OpenSession();
+				using (var session = SQLiteUtil.SessionFactory.OpenSession())
 				using (var tx = session.BeginTransaction())
 				{
 					session.Save(entity);
@@ -84,7 +87,7 @@ namespace Mvc3Blog.Controllers
 		{
 			using (var session = SQLiteUtil.SessionFactory.OpenSession())
 			{
-				var post = session.Query<Post>().Single(p => p.Id == id);
+				var post = session.Query<Post>().SingleOrDefault(p => p.Id == id);
 				if (null != post)
 				{
 					using (var tx = session.BeginTransaction())
