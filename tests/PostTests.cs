@@ -101,7 +101,10 @@ namespace Mvc3Blog.Tests
 		public void DeleteRemovesThePost()
 		{
 			var id = Create();
-			AssertBackToList(Send("Post/Delete/" + id));
+			Send("Post/Delete/" + id);
+			Assert.Contains(title, Read("Post/Details/" + id));
+			var token = Regex.Match(Read("Post"), "__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]*)").Groups[1].Value;
+			AssertBackToList(Client.PostAsync("Post/Delete/" + id, new FormUrlEncodedContent(new[] { new KeyValuePair<string, string>("__RequestVerificationToken", token) })).Result);
 			Read("Post/Details/" + id, HttpStatusCode.InternalServerError);
 		}
 

@@ -83,6 +83,7 @@ namespace Mvc3Blog.Controllers
 				return View(post);
 			}
 		}
+		[HttpPost, ValidateAntiForgeryToken]
 		public ActionResult Delete(int id)
 		{
 			using (var session = SQLiteUtil.SessionFactory.OpenSession())
