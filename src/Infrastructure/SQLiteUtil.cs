@@ -5,6 +5,7 @@ using Mvc3Blog.Models;
 using NHibernate;
 using NHibernate.Cfg;
 using NHibernate.Tool.hbm2ddl;
+using System.Runtime.CompilerServices;
 
 namespace Mvc3Blog.Infrastructure
 {
@@ -13,6 +14,7 @@ namespace Mvc3Blog.Infrastructure
         private static ISessionFactory _fnhSessionFactory;
         public static ISessionFactory SessionFactory
         {
+            [MethodImpl(MethodImplOptions.Synchronized)]
             get
             {
                 if (null != _fnhSessionFactory)
