@@ -60,7 +60,7 @@ namespace Mvc3Blog.Controllers
 			{
 				using (var session = SQLiteUtil.SessionFactory.OpenSession())
 				{
-					var post = session.Query<Post>().Single(u => u.Id == updatedPost.Id);
+					var post = session.Query<Post>().Single(p => p.Id == updatedPost.Id);
 					using (var tx = session.BeginTransaction())
 					{
 						post.Title = updatedPost.Title;
@@ -79,7 +79,7 @@ namespace Mvc3Blog.Controllers
 		{
 			using (var session = SQLiteUtil.SessionFactory.OpenSession())
 			{
-				var post = session.Query<Post>().Single(post1 => post1.Id == id);
+				var post = session.Query<Post>().Single(p => p.Id == id);
 				return View(post);
 			}
 		}
